@@ -8,7 +8,6 @@ using GrimmMod;
 using GrimmMod.Modules;
 using GrimmMod.Modules.Characters;
 using GrimmMod.Survivors.Grimm.SkillStates;
-using GrimmMod.Survivors.Grimm.SkillStates.BaseStates;
 using EntityStates;
 using System;
 using GrimmMod.Survivors.Grimm.Components;
