@@ -618,14 +618,13 @@ namespace RoR2.CharacterAI
 {
     public class AISkillDriver : MonoBehaviour
     {
-        public enum TargetType { CurrentEnemy, NearestFriendlyInSkillRange, CurrentLeader }
-        public enum AimType { None, AtMoveTarget, AtCurrentEnemy, MoveDirection }
-        public enum MovementType { Stop, ChaseMoveTarget, StrafeMovetarget, FleeMoveTarget }
+        public enum TargetType { CurrentEnemy }
+        public enum AimType { AtCurrentEnemy }
+        public enum MovementType { ChaseMoveTarget, StrafeMovetarget }
 
         public string customName;
         public SkillSlot skillSlot;
         public bool requireSkillReady;
-        public float minDistance;
         public float maxDistance = float.PositiveInfinity;
         public TargetType moveTargetType;
         public AimType aimType;

@@ -146,8 +146,6 @@ namespace UnityEngine
 
         public Transform parent => parentTransform;
         public Transform root => parentTransform ? parentTransform.root : this;
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         public Vector3 lossyScale => parentTransform ? Vector3.Scale(parentTransform.lossyScale, localScale) : localScale;
 
@@ -438,8 +436,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point;
-        public Vector3 normal;
-        public float distance;
     }
 
     // The world is the floor y = 0, on the world layer.
@@ -455,7 +451,7 @@ namespace UnityEngine
             if ((layerMask & (1 << World.FloorLayer)) == 0 || direction.y >= 0f || origin.y < 0f) return false;
             float distance = origin.y / -direction.y;
             if (distance > maxDistance) return false;
-            hitInfo = new RaycastHit { point = origin + direction * distance, normal = Vector3.up, distance = distance };
+            hitInfo = new RaycastHit { point = origin + direction * distance };
             hitInfo.point.y = 0f;
             return true;
         }

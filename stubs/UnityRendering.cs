@@ -28,7 +28,6 @@ namespace UnityEngine
         public void SetColor(string property, Color value) => colors[property] = value;
         public Texture GetTexture(string property) => textures.TryGetValue(property, out Texture t) ? t : null;
         public void SetTexture(string property, Texture value) => textures[property] = value;
-        public float GetFloat(string property) => floats.TryGetValue(property, out float f) ? f : 0f;
         public void SetFloat(string property, float value) => floats[property] = value;
     }
 
