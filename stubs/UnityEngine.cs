@@ -20,7 +20,6 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public override bool Equals(object other) => ReferenceEquals(this, other);
         public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
-        public override string ToString() => name;
 
         public static GameObject Instantiate(GameObject original) => Scene.Clone(original, null, true);
 
@@ -54,7 +53,6 @@ namespace UnityEngine
         public bool activeSelf { get; internal set; } = true;
         public int layer { get; set; }
         public Transform transform { get; internal set; }
-        public GameObject gameObject => this;
 
         public GameObject(string name) : this(name, false, false)
         {
