@@ -50,6 +50,11 @@ namespace Stubs
             }
             foreach (Behaviour b in behaviours) if (b) Scene.Send(b, "FixedUpdate");
             foreach (Behaviour b in behaviours) if (b) Scene.Send(b, "Update");
+            ReleaseKeys();
+        }
+
+        static void ReleaseKeys()
+        {
             Input.down = KeyCode.None;
             Input.held.Clear();
             Gamepad.pressed = null;
@@ -64,9 +69,7 @@ namespace Stubs
         public static void Reset()
         {
             foreach (GameObject root in Scene.roots.ToArray()) if (!persistent.Contains(root)) Scene.Destroy(root);
-            Input.down = KeyCode.None;
-            Input.held.Clear();
-            Gamepad.pressed = null;
+            ReleaseKeys();
             if (LocalUserManager.first != null) LocalUserManager.first.cachedBody = null;
             Random.Seed(1);
             Events.Clear();
