@@ -54,7 +54,9 @@ namespace GrimmMod.Tests
             Assert.Equal(1, model.invisibilityCount);
             grimm.healthComponent.TakeDamage(new DamageInfo { damage = 50f });
             Assert.Equal(120f, grimm.healthComponent.health);
-            World.Run(0.5f);
+            World.Run(0.1f);
+            Assert.Equal(0, model.invisibilityCount);
+            World.Run(0.4f);
             Assert.Equal(0, model.invisibilityCount);
             Assert.Equal(new Vector3(0f, 0f, 30f), grimm.transform.position);
             Assert.Equal(1, grimm.skillLocator.utility.stock);

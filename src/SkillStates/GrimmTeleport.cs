@@ -80,7 +80,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
                 this.characterMotor.velocity = Vector3.zero;
             }
 
-            if (!this.hidden && this.fixedAge >= 0.30f * 0.36f && this.model)
+            if (!this.hidden && !this.moved && this.fixedAge >= 0.30f * 0.36f && this.model)
             {
                 this.hidden = true;
                 this.model.invisibilityCount++;
