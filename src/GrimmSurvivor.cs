@@ -124,22 +124,21 @@ namespace GrimmMod.Survivors.Grimm
         {
             foreach (CharacterModel.RendererInfo r in prefabCharacterModel.baseRendererInfos)
             {
-                if ((bool)r.renderer && r.renderer.name.Contains("Cloak")) Materials.SetCull(r.defaultMaterial, false);
+                if (r.renderer && r.renderer.name.Contains("Cloak")) Materials.SetCull(r.defaultMaterial, false);
             }
 
             prefabCharacterModel.transform.localScale = Vector3.one * GrimmConfig.ModelScale;
-            if ((bool)displayPrefab)
+            if (displayPrefab)
             {
                 displayPrefab.transform.localScale = Vector3.one * GrimmConfig.ModelScale;
             }
 
             bodyPrefab.AddComponent<GrimmForm>();
             bodyPrefab.AddComponent<GrimmVoice>();
-            if ((bool)displayPrefab)
+            if (displayPrefab)
             {
                 displayPrefab.AddComponent<GrimmDisplayVoice>();
-                Transform[] displayTransforms = displayPrefab.GetComponentsInChildren<Transform>(true);
-                foreach (Transform t in displayTransforms)
+                foreach (Transform t in displayPrefab.GetComponentsInChildren<Transform>(true))
                 {
                     if (t.name.StartsWith("Nightmare")) t.gameObject.SetActive(false);
                 }

@@ -28,7 +28,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
             nextVolley = inflateDuration;
 
             if (NetworkServer.active) characterBody.AddBuff(RoR2Content.Buffs.ArmorBoost);
-            if ((bool)characterMotor) characterMotor.Motor.ForceUnground();
+            if (characterMotor) characterMotor.Motor.ForceUnground();
         }
 
         public override void FixedUpdate()
@@ -36,7 +36,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
             base.FixedUpdate();
 
             // Lift off the ground while inflating, then hold still for the show.
-            if ((bool)characterMotor)
+            if (characterMotor)
             {
                 float lift = fixedAge < inflateDuration ? 4f : 0f;
                 characterMotor.velocity = new Vector3(0f, lift, 0f);
@@ -69,7 +69,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
         // every other ring turned by half the gap between shots.
         private void FireVolley(int index)
         {
-            if (!isAuthority || !(bool)GrimmAssets.balloonFireballProjectile) return;
+            if (!isAuthority || !GrimmAssets.balloonFireballProjectile) return;
 
             const int shots = 8;
             float[] tilts = { -8f, 4f, 16f };

@@ -53,12 +53,12 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
         {
             GrimmSounds.PlayAttackSpeed("Play_Grimm_Firebat", gameObject, attackSpeedStat);
 
-            if (!isAuthority || !(bool)Projectile) return;
+            if (!isAuthority || !Projectile) return;
 
             Ray aim = GetAimRay();
             Vector3 origin = aim.origin;
             Transform hand = FindModelChild(step == 0 ? "HandR" : "HandL");
-            if ((bool)hand)
+            if (hand)
             {
                 Vector3 target = aim.GetPoint(200f);
                 if (Physics.Raycast(aim, out RaycastHit hit, 200f, LayerIndex.CommonMasks.bullet, QueryTriggerInteraction.Ignore)) target = hit.point;

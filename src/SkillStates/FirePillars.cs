@@ -56,8 +56,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
             {
                 // Fall out the aim ray when nothing's around.
                 Vector3 spot = aimRay.origin + (aimRay.direction * 20f);
-                RaycastHit ground;
-                if (Physics.Raycast(aimRay, out ground, 45f, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
+                if (Physics.Raycast(aimRay, out RaycastHit ground, 45f, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
                 {
                     spot = ground.point;
                 }
@@ -66,8 +65,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
 
             for (int i = 0; i < points.Count; i++)
             {
-                RaycastHit hit;
-                if (Physics.Raycast(points[i] + (Vector3.up * 2f), Vector3.down, out hit, 30f, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
+                if (Physics.Raycast(points[i] + (Vector3.up * 2f), Vector3.down, out RaycastHit hit, 30f, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
                 {
                     points[i] = hit.point;
                 }

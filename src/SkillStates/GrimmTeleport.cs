@@ -42,14 +42,12 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
             float maxDistance = 30f;
 
             Vector3 point = aim.origin + (aim.direction * maxDistance);
-            RaycastHit wall;
-            if (Physics.Raycast(aim, out wall, maxDistance, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
+            if (Physics.Raycast(aim, out RaycastHit wall, maxDistance, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
             {
                 point = wall.point - (aim.direction * 1.5f);
             }
 
-            RaycastHit hit;
-            if (Physics.Raycast(point + (Vector3.up * 1f), Vector3.down, out hit, 12f, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
+            if (Physics.Raycast(point + (Vector3.up * 1f), Vector3.down, out RaycastHit hit, 12f, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
             {
                 point = hit.point;
             }

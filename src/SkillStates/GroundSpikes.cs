@@ -32,7 +32,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
         {
             base.FixedUpdate();
 
-            if ((bool)characterMotor && characterMotor.isGrounded) characterMotor.velocity = Vector3.zero;
+            if (characterMotor && characterMotor.isGrounded) characterMotor.velocity = Vector3.zero;
 
             if (!erupted && fixedAge >= antic)
             {
@@ -57,7 +57,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
             GrimmSounds.Play("Play_Grimm_SpikesUp", gameObject);
             Vector3 point = characterBody.footPosition;
 
-            if ((bool)GrimmAssets.spikeNearEffect)
+            if (GrimmAssets.spikeNearEffect)
             {
                 EffectManager.SpawnEffect(GrimmAssets.spikeNearEffect,
                     new EffectData { origin = point, scale = 7f }, false);

@@ -19,7 +19,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
         {
             base.OnEnter();
 
-            airborne = (bool)characterMotor && !characterMotor.isGrounded;
+            airborne = characterMotor && !characterMotor.isGrounded;
 
             if (isAuthority) dashDirection = PickDirection();
 
@@ -30,7 +30,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
             GrimmSounds.Play("Play_Grimm_VoiceAttack", gameObject);
             GrimmSounds.Play(airborne ? "Play_Grimm_AirDash" : "Play_Grimm_GroundDash", gameObject);
 
-            if ((bool)GrimmAssets.dashEffect)
+            if (GrimmAssets.dashEffect)
             {
                 EffectManager.SimpleEffect(GrimmAssets.dashEffect, transform.position,
                     Util.QuaternionSafeLookRotation(dashDirection == Vector3.zero ? transform.forward : dashDirection), false);
@@ -52,7 +52,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
 
             originalLayer = gameObject.layer;
             gameObject.layer = LayerIndex.fakeActor.intVal;
-            if ((bool)characterMotor) characterMotor.Motor.RebuildCollidableLayers();
+            if (characterMotor) characterMotor.Motor.RebuildCollidableLayers();
         }
 
         // Movement decides the direction when there is a heading, aim does
@@ -79,14 +79,14 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
         {
             base.FixedUpdate();
 
-            if ((bool)characterMotor)
+            if (characterMotor)
             {
                 characterMotor.velocity = dashDirection * speed;
                 if (dashDirection.y > 0.05f) characterMotor.Motor.ForceUnground();
             }
 
             // Face the way it is going while it is going.
-            if ((bool)characterDirection && dashDirection.sqrMagnitude > 0.01f)
+            if (characterDirection && dashDirection.sqrMagnitude > 0.01f)
             {
                 Vector3 face = new Vector3(dashDirection.x, 0f, dashDirection.z);
                 if (face.sqrMagnitude > 0.01f) characterDirection.forward = face.normalized;
@@ -103,7 +103,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
         public override void OnExit()
         {
             gameObject.layer = originalLayer;
-            if ((bool)characterMotor)
+            if (characterMotor)
             {
                 characterMotor.Motor.RebuildCollidableLayers();
                 characterMotor.velocity = dashDirection * moveSpeedStat * 1.2f;
