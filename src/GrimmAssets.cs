@@ -241,9 +241,9 @@ namespace GrimmMod.Survivors.Grimm
 		private static void CreateProjectiles()
 		{
 			// Red-pink base projectile.
-			fireballProjectile = CloneProjectile("RoR2/Base/Lemurian/Fireball.prefab", "GrimmFireball", 95f, 1.6f);
+			fireballProjectile = CloneProjectile("RoR2/Base/Lemurian/Fireball.prefab", "GrimmFireball", GrimmStaticValues.fireballSpeed, 1.6f);
 			// Heavier bolt with a scaled-down fireball visual.
-			nightmareBoltProjectile = CloneProjectile("RoR2/Base/Commando/FMJRamping.prefab", "GrimmNightmareBolt", 130f, 0.9f);
+			nightmareBoltProjectile = CloneProjectile("RoR2/Base/Commando/FMJRamping.prefab", "GrimmNightmareBolt", GrimmStaticValues.nightmareBoltSpeed, 0.9f);
 			GameObject nightmareGhost = LoadAddressable("RoR2/Base/LemurianBruiser/MegaFireballGhost.prefab");
 			if (nightmareBoltProjectile && nightmareGhost)
 			{
@@ -253,15 +253,15 @@ namespace GrimmMod.Survivors.Grimm
 			}
 
 			if (fireballProjectile) Pinken(fireballProjectile, "GrimmFireball", null);
-			if (fireballProjectile) AddHoming(fireballProjectile, 18f, 80f, 180f);
+			if (fireballProjectile) AddHoming(fireballProjectile, GrimmStaticValues.fireballHomingCone, GrimmStaticValues.fireballHomingRange, GrimmStaticValues.fireballHomingTurn);
 			// Runs after the bolt's ghost swap, so the scaled clone is recolored, and the override
 			// gives every hit slot one pink copy of the Bruiser impact.
 			if (nightmareBoltProjectile) Pinken(nightmareBoltProjectile, "GrimmNightmareBolt", LoadAddressable("RoR2/Base/LemurianBruiser/OmniExplosionVFXLemurianBruiserFireballImpact.prefab"));
 
 			// The firebat keeps its stock visuals and hit effects; only its speed of 70 and
 			// lifetime of 2 s change.
-			firebatProjectile = CloneProjectile("RoR2/Base/Mage/MageFireboltBasic.prefab", "GrimmFirebatProjectile", 70f, 2f);
-			balloonFireballProjectile = CloneProjectile("RoR2/Base/Lemurian/Fireball.prefab", "GrimmBalloonFireball", 26f, 2.5f);
+			firebatProjectile = CloneProjectile("RoR2/Base/Mage/MageFireboltBasic.prefab", "GrimmFirebatProjectile", GrimmStaticValues.firebatSpeed, 2f);
+			balloonFireballProjectile = CloneProjectile("RoR2/Base/Lemurian/Fireball.prefab", "GrimmBalloonFireball", GrimmStaticValues.balloonFireballSpeed, 2.5f);
 			if (balloonFireballProjectile)
 			{
 				ProjectileDamage damage = balloonFireballProjectile.GetComponent<ProjectileDamage>();
@@ -274,10 +274,10 @@ namespace GrimmMod.Survivors.Grimm
 			// The vanilla firewall BlastAttack can keep igniting (and
 			// recreate the projectile) after it's meant to be gone, hence
 			// the hard lifetime cap here.
-			pillarProjectile = CloneProjectile("RoR2/Base/Brother/BrotherFirePillar.prefab", "GrimmFirePillar", 0f, 5f);
+			pillarProjectile = CloneProjectile("RoR2/Base/Brother/BrotherFirePillar.prefab", "GrimmFirePillar", 0f, GrimmStaticValues.pillarLifetime);
 			// Matching the 5 s ProjectileSimple lifetime set by CloneProjectile, so every timer on
 			// the pillar ends by then.
-			if (pillarProjectile) LimitLifetime(pillarProjectile, 5f);
+			if (pillarProjectile) LimitLifetime(pillarProjectile, GrimmStaticValues.pillarLifetime);
 
 			// Ground wave (Beetle Guard Sunder).
 			spikeWaveProjectile = CloneProjectile("RoR2/Base/BeetleGuard/Sunder.prefab", "GrimmSpikeWave", 45f, 0.6f);

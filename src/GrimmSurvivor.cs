@@ -191,23 +191,23 @@ namespace GrimmMod.Survivors.Grimm
 
         Skills.CreateGenericSkillWithSkillFamily(bodyPrefab, SkillSlot.Secondary);
         Skills.AddSecondarySkills(bodyPrefab, new SkillDef[] {
-            Skill("GrimmFirebats", "SECONDARY_FIREBATS", "texFirebatIcon", typeof(Firebats), "Weapon", 4f, InterruptPriority.Skill, 1)
+            Skill("GrimmFirebats", "SECONDARY_FIREBATS", "texFirebatIcon", typeof(Firebats), "Weapon", GrimmStaticValues.firebatCooldown, InterruptPriority.Skill, 1)
         });
 
         Skills.CreateGenericSkillWithSkillFamily(bodyPrefab, SkillSlot.Utility);
         Skills.AddUtilitySkills(bodyPrefab, new SkillDef[] {
-            Skill("GrimmTeleport", "UTILITY_TELEPORT", "texTeleportIcon", typeof(GrimmTeleport), "Body", 4f, InterruptPriority.PrioritySkill, 2, false)
+            Skill("GrimmTeleport", "UTILITY_TELEPORT", "texTeleportIcon", typeof(GrimmTeleport), "Body", GrimmStaticValues.teleportCooldown, InterruptPriority.PrioritySkill, GrimmStaticValues.teleportStocks, false)
         });
 
         Skills.CreateGenericSkillWithSkillFamily(bodyPrefab, SkillSlot.Special);
         Skills.AddSpecialSkills(bodyPrefab, new SkillDef[] {
-            Skill("GrimmFirePillars", "SPECIAL_PILLARS", "texPillarIcon", typeof(FirePillars), "Weapon", 10f, InterruptPriority.PrioritySkill, 1)
+            Skill("GrimmFirePillars", "SPECIAL_PILLARS", "texPillarIcon", typeof(FirePillars), "Weapon", GrimmStaticValues.pillarCooldown, InterruptPriority.PrioritySkill, 1)
         });
 
         GrimmForm.nightmarePrimary = Primary("GrimmNightmareBolt", "NIGHTMARE_PRIMARY", "texNightmareBoltIcon", typeof(NightmareBolt));
-        GrimmForm.nightmareSecondary = Skill("GrimmBalloon", "NIGHTMARE_SECONDARY", "texBalloonIcon", typeof(Balloon), "Body", 8f, InterruptPriority.PrioritySkill, 1);
-        GrimmForm.nightmareUtility = Skill("GrimmNightmareDash", "NIGHTMARE_UTILITY", "texNightmareDashIcon", typeof(NightmareDash), "Body", 3f, InterruptPriority.PrioritySkill, 2);
-        GrimmForm.nightmareSpecial = Skill("GrimmGroundSpikes", "NIGHTMARE_SPECIAL", "texSpikeIcon", typeof(GroundSpikes), "Body", 10f, InterruptPriority.PrioritySkill, 1);
+        GrimmForm.nightmareSecondary = Skill("GrimmBalloon", "NIGHTMARE_SECONDARY", "texBalloonIcon", typeof(Balloon), "Body", GrimmStaticValues.balloonCooldown, InterruptPriority.PrioritySkill, 1);
+        GrimmForm.nightmareUtility = Skill("GrimmNightmareDash", "NIGHTMARE_UTILITY", "texNightmareDashIcon", typeof(NightmareDash), "Body", GrimmStaticValues.dashCooldown, InterruptPriority.PrioritySkill, GrimmStaticValues.dashStocks);
+        GrimmForm.nightmareSpecial = Skill("GrimmGroundSpikes", "NIGHTMARE_SPECIAL", "texSpikeIcon", typeof(GroundSpikes), "Body", GrimmStaticValues.spikeCooldown, InterruptPriority.PrioritySkill, 1);
     }
 
     private SteppedSkillDef Primary(string name, string tokenKey, string icon, Type state)

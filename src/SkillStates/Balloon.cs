@@ -45,13 +45,13 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
             if (fixedAge >= inflateDuration && loopId == 0u && !deflating)
                 loopId = GrimmSounds.Play("Play_Grimm_BalloonLoop", gameObject);
 
-            if (!deflating && fixedAge >= nextVolley && fixedAge < 2.6f)
+            if (!deflating && fixedAge >= nextVolley && fixedAge < GrimmStaticValues.balloonDuration)
             {
                 FireVolley(volley++);
-                nextVolley += inflateDuration / attackSpeedStat;
+                nextVolley += GrimmStaticValues.balloonVolleyInterval / attackSpeedStat;
             }
 
-            if (!deflating && fixedAge >= 2.6f)
+            if (!deflating && fixedAge >= GrimmStaticValues.balloonDuration)
             {
                 deflating = true;
                 GrimmSounds.Stop(ref loopId);
@@ -59,7 +59,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
                 PlayCrossfade("FullBody, Override", "BalloonEnd", "Cast.playbackRate", 0.35f, 0.1f);
             }
 
-            if (isAuthority && fixedAge >= 2.6f + 0.35f)
+            if (isAuthority && fixedAge >= GrimmStaticValues.balloonDuration + 0.35f)
             {
                 outer.SetNextStateToMain();
             }
@@ -71,7 +71,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
         {
             if (!isAuthority || !GrimmAssets.balloonFireballProjectile) return;
 
-            const int shots = 8;
+            const int shots = GrimmStaticValues.balloonFireballsPerVolley;
             float[] tilts = { -8f, 4f, 16f };
             float pitch = tilts[index % 3];
             float offset = (index % 2) * (180f / shots);
@@ -81,7 +81,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
             {
                 Quaternion rotation = Quaternion.Euler(-pitch, offset + i * 360f / shots, 0f);
                 ProjectileManager.instance.FireProjectile(GrimmAssets.balloonFireballProjectile,
-                    origin + rotation * Vector3.forward * 1.2f, rotation, gameObject, 1.6f * damageStat, 100f, RollCrit());
+                    origin + rotation * Vector3.forward * 1.2f, rotation, gameObject, GrimmStaticValues.balloonFireballDamageCoefficient * damageStat, 100f, RollCrit());
             }
         }
 

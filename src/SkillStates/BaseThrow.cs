@@ -36,7 +36,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
         {
             base.FixedUpdate();
 
-            if (!fired && fixedAge >= duration * 0.3f)
+            if (!fired && fixedAge >= duration * GrimmStaticValues.fireballFireFraction)
             {
                 fired = true;
                 Fire();
@@ -98,19 +98,19 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
 
     public class FireballThrow : BaseThrow
     {
-        protected override float BaseDuration => 0.4f;
+        protected override float BaseDuration => GrimmStaticValues.fireballDuration;
         protected override GameObject Projectile => GrimmAssets.fireballProjectile;
-        protected override float DamageCoefficient => 1.8f;
+        protected override float DamageCoefficient => GrimmStaticValues.fireballDamageCoefficient;
 
         protected override DamageTypeCombo RollDamageType() =>
-            Util.CheckRoll(25f, characterBody.master) ? DamageType.IgniteOnHit : DamageType.Generic;
+            Util.CheckRoll(GrimmStaticValues.fireballIgniteChance, characterBody.master) ? DamageType.IgniteOnHit : DamageType.Generic;
     }
 
     public class NightmareBolt : BaseThrow
     {
-        protected override float BaseDuration => 0.22f;
+        protected override float BaseDuration => GrimmStaticValues.nightmareBoltDuration;
         protected override GameObject Projectile => GrimmAssets.nightmareBoltProjectile;
-        protected override float DamageCoefficient => 1.6f;
+        protected override float DamageCoefficient => GrimmStaticValues.nightmareBoltDamageCoefficient;
 
         protected override DamageTypeCombo RollDamageType() => DamageType.IgniteOnHit;
     }

@@ -44,19 +44,19 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
                 searchOrigin = aimRay.origin,
                 searchDirection = aimRay.direction,
                 sortMode = BullseyeSearch.SortMode.Angle,
-                maxDistanceFilter = 45f,
+                maxDistanceFilter = GrimmStaticValues.pillarSearchRange,
                 maxAngleFilter = 40f
             };
             search.RefreshCandidates();
             search.FilterOutGameObject(this.gameObject);
 
-            List<Vector3> points = search.GetResults().Where(h => h && h.healthComponent && h.healthComponent.alive).Select(h => h.healthComponent.body ? h.healthComponent.body.footPosition : h.transform.position).Take(3).ToList();
+            List<Vector3> points = search.GetResults().Where(h => h && h.healthComponent && h.healthComponent.alive).Select(h => h.healthComponent.body ? h.healthComponent.body.footPosition : h.transform.position).Take(GrimmStaticValues.pillarCount).ToList();
 
             if (points.Count == 0)
             {
                 // Fall out the aim ray when nothing's around.
                 Vector3 spot = aimRay.origin + (aimRay.direction * 20f);
-                if (Physics.Raycast(aimRay, out RaycastHit ground, 45f, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
+                if (Physics.Raycast(aimRay, out RaycastHit ground, GrimmStaticValues.pillarSearchRange, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
                 {
                     spot = ground.point;
                 }
@@ -79,8 +79,8 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
             base.FixedUpdate();
 
             float start = anticDuration / this.attackSpeedStat;
-            int count = this.targets != null ? this.targets.Count : 3;
-            while (this.fired < count && this.fixedAge >= start + (this.fired * 0.20f / this.attackSpeedStat))
+            int count = this.targets != null ? this.targets.Count : GrimmStaticValues.pillarCount;
+            while (this.fired < count && this.fixedAge >= start + (this.fired * GrimmStaticValues.pillarInterval / this.attackSpeedStat))
             {
                 this.Fire(this.fired++);
             }
@@ -100,7 +100,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
                 return;
             }
 
-            ProjectileManager.instance.FireProjectile(GrimmAssets.pillarProjectile, this.targets[index], Quaternion.identity, this.gameObject, 5f * this.damageStat, 0f, this.RollCrit());
+            ProjectileManager.instance.FireProjectile(GrimmAssets.pillarProjectile, this.targets[index], Quaternion.identity, this.gameObject, GrimmStaticValues.pillarDamageCoefficient * this.damageStat, 0f, this.RollCrit());
         }
 
         public override InterruptPriority GetMinimumInterruptPriority()

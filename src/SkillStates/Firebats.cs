@@ -18,7 +18,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
             base.OnEnter();
 
             this.fireStart = 0.2f / this.attackSpeedStat;
-            this.duration = this.fireStart + (9 * 0.08f / this.attackSpeedStat) + 0.2f / this.attackSpeedStat;
+            this.duration = this.fireStart + (GrimmStaticValues.firebatCount * GrimmStaticValues.firebatInterval / this.attackSpeedStat) + 0.2f / this.attackSpeedStat;
             this.StartAimMode(this.duration + 0.5f);
 
             this.PlayAnimation("Gesture, Override", "FirebatCast", "Cast.playbackRate", this.duration);
@@ -31,7 +31,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
         {
             base.FixedUpdate();
 
-            while (this.fired < 9 && this.fixedAge >= this.fireStart + (this.fired * 0.08f / this.attackSpeedStat))
+            while (this.fired < GrimmStaticValues.firebatCount && this.fixedAge >= this.fireStart + (this.fired * GrimmStaticValues.firebatInterval / this.attackSpeedStat))
             {
                 this.Fire(this.fired++);
             }
@@ -54,9 +54,9 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
             Ray aimRay = this.GetAimRay();
             float side = index % 2 == 0 ? 0.6f : -0.4f;
             Vector3 origin = aimRay.origin + (Vector3.up * (side * GrimmConfig.ModelScale));
-            Vector3 bat = Quaternion.AngleAxis((index - 4f) * 2.5f, Vector3.up) * aimRay.direction;
+            Vector3 bat = Quaternion.AngleAxis((index - 4f) * GrimmStaticValues.firebatFanDegrees, Vector3.up) * aimRay.direction;
 
-            ProjectileManager.instance.FireProjectile(GrimmAssets.firebatProjectile, origin, Util.QuaternionSafeLookRotation(bat), this.gameObject, 1f * this.damageStat, 200f, this.RollCrit(), default, null, -1f);
+            ProjectileManager.instance.FireProjectile(GrimmAssets.firebatProjectile, origin, Util.QuaternionSafeLookRotation(bat), this.gameObject, GrimmStaticValues.firebatDamageCoefficient * this.damageStat, 200f, this.RollCrit(), default, null, -1f);
         }
 
         public override InterruptPriority GetMinimumInterruptPriority()

@@ -24,7 +24,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
                 this.destination = this.PickDestination();
             }
 
-            this.PlayAnimation("FullBody, Override", "TeleOut", "Dash.playbackRate", 0.18f);
+            this.PlayAnimation("FullBody, Override", "TeleOut", "Dash.playbackRate", GrimmStaticValues.teleportOutDuration);
 
             GrimmSounds.Play("Play_Grimm_TeleOut", this.gameObject);
             this.Burst(this.transform.position);
@@ -39,10 +39,9 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
         {
             Ray aim = this.GetAimRay();
             Vector3 fallback = this.characterBody.footPosition;
-            float maxDistance = 30f;
 
-            Vector3 point = aim.origin + (aim.direction * maxDistance);
-            if (Physics.Raycast(aim, out RaycastHit wall, maxDistance, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
+            Vector3 point = aim.origin + (aim.direction * GrimmStaticValues.teleportRange);
+            if (Physics.Raycast(aim, out RaycastHit wall, GrimmStaticValues.teleportRange, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
             {
                 point = wall.point - (aim.direction * 1.5f);
             }
@@ -84,7 +83,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
                 this.model.invisibilityCount++;
             }
 
-            if (!this.moved && this.fixedAge >= 0.18f)
+            if (!this.moved && this.fixedAge >= GrimmStaticValues.teleportOutDuration)
             {
                 this.moved = true;
 
@@ -99,7 +98,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
                     this.hidden = false;
                 }
 
-                this.PlayAnimation("FullBody, Override", "TeleIn", "Dash.playbackRate", 0.3f);
+                this.PlayAnimation("FullBody, Override", "TeleIn", "Dash.playbackRate", GrimmStaticValues.teleportInDuration);
                 GrimmSounds.Play("Play_Grimm_TeleIn", this.gameObject);
                 this.Burst(this.isAuthority ? this.destination : this.transform.position);
             }

@@ -19,8 +19,8 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
         {
             base.OnEnter();
 
-            antic = 0.4f / attackSpeedStat;
-            duration = antic + 0.9f / attackSpeedStat;
+            antic = GrimmStaticValues.spikeAnticDuration / attackSpeedStat;
+            duration = antic + GrimmStaticValues.spikeDuration / attackSpeedStat;
 
             StartAimMode(duration + 0.3f);
             PlayAnimation("FullBody, Override", "SpikeCast", "Cast.playbackRate", duration);
@@ -60,7 +60,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
             if (GrimmAssets.spikeNearEffect)
             {
                 EffectManager.SpawnEffect(GrimmAssets.spikeNearEffect,
-                    new EffectData { origin = point, scale = 7f }, false);
+                    new EffectData { origin = point, scale = GrimmStaticValues.spikeNearRadius }, false);
             }
 
             if (!isAuthority) return;
@@ -70,11 +70,11 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
                 attacker = gameObject,
                 inflictor = gameObject,
                 teamIndex = GetTeam(),
-                baseDamage = 3f * damageStat,
+                baseDamage = GrimmStaticValues.spikeNearDamageCoefficient * damageStat,
                 baseForce = 600f,
                 bonusForce = Vector3.up * 1200f,
                 position = point,
-                radius = 7f,
+                radius = GrimmStaticValues.spikeNearRadius,
                 falloffModel = BlastAttack.FalloffModel.None,
                 procCoefficient = 1f,
                 crit = RollCrit(),
@@ -89,14 +89,14 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
             if (forwardFlat.sqrMagnitude < 0.01f) forwardFlat = characterDirection ? characterDirection.forward : transform.forward;
             forwardFlat.Normalize();
 
-            const int count = 5;
+            const int count = GrimmStaticValues.spikeWaves;
             for (int i = 0; i < count; i++)
             {
-                float angle = count == 1 ? 0f : -35f + 70f * i / (count - 1);
+                float angle = count == 1 ? 0f : -GrimmStaticValues.spikeFanAngle / 2f + GrimmStaticValues.spikeFanAngle * i / (count - 1);
                 Vector3 direction = Quaternion.AngleAxis(angle, Vector3.up) * forwardFlat;
                 ProjectileManager.instance.FireProjectile(GrimmAssets.spikeWaveProjectile,
                     point + Vector3.up * 0.5f + direction, Util.QuaternionSafeLookRotation(direction),
-                    gameObject, 4f * damageStat, 400f, RollCrit());
+                    gameObject, GrimmStaticValues.spikeDamageCoefficient * damageStat, 400f, RollCrit());
             }
         }
 

@@ -23,7 +23,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
 
             if (isAuthority) dashDirection = PickDirection();
 
-            speed = moveSpeedStat * 6f;
+            speed = moveSpeedStat * GrimmStaticValues.dashSpeedCoefficient;
 
             PlayAnimation("FullBody, Override", "DashStart", "Dash.playbackRate", 0.112f);
 
@@ -41,7 +41,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
                 attacker = gameObject,
                 inflictor = gameObject,
                 teamIndex = GetTeam(),
-                damage = 3f * damageStat,
+                damage = GrimmStaticValues.dashDamageCoefficient * damageStat,
                 procCoefficient = 1f,
                 hitEffectPrefab = GrimmAssets.clawHitEffect,
                 pushAwayForce = 400f,
@@ -94,7 +94,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
 
             if (isAuthority) attack.Fire();
 
-            if (isAuthority && fixedAge >= 0.28f)
+            if (isAuthority && fixedAge >= GrimmStaticValues.dashDuration)
             {
                 outer.SetNextStateToMain();
             }

@@ -16,7 +16,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
         {
             base.OnEnter();
 
-            this.duration = 1f;
+            this.duration = GrimmStaticValues.transformDuration;
 
             this.PlayAnimation("FullBody, Override", "Transform", "Cast.playbackRate", this.duration);
 
@@ -42,7 +42,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
                 this.characterDirection.moveVector = Vector3.zero;
             }
 
-            if (!this.swapped && this.fixedAge >= this.duration * 0.33f)
+            if (!this.swapped && this.fixedAge >= this.duration * GrimmStaticValues.transformSwapFraction)
             {
                 this.swapped = true;
                 this.Swap();
