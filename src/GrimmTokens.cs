@@ -26,7 +26,7 @@ namespace GrimmMod.Survivors.Grimm
 
         public static void AddGrimmTokens()
         {
-            string prefix = "ZALRIVO_GRIMM_";
+            string prefix = GrimmSurvivor.GRIMM_PREFIX;
             string newLine = Environment.NewLine;
             string key = GrimmConfig.KeyDisplay(); // e.g. "X / D-pad Up" - mentioned in the description
             string keyPt = GrimmConfig.KeyDisplayPt();
@@ -77,8 +77,8 @@ namespace GrimmMod.Survivors.Grimm
             Add(prefix + "NIGHTMARE_SPECIAL_DESCRIPTION", $"Drive your claws into the ground: spikes burst around you for <style=cIsDamage>{Pct(GrimmStaticValues.spikeNearDamageCoefficient)} damage</style> and race outward in <style=cIsDamage>{GrimmStaticValues.spikeWaves}</style> waves for <style=cIsDamage>{Pct(GrimmStaticValues.spikeDamageCoefficient)}</style>.", $"Crava as garras no chão: espinhos irrompem ao seu redor com <style=cIsDamage>{Pct(GrimmStaticValues.spikeNearDamageCoefficient)} de dano</style> e avançam em <style=cIsDamage>{GrimmStaticValues.spikeWaves}</style> ondas de <style=cIsDamage>{Pct(GrimmStaticValues.spikeDamageCoefficient)}</style>.");
 
             // Mastery achievement
-            Add(Tokens.GetAchievementNameToken("ZALRIVO_GRIMM_masteryAchievement"), "Grimm: Mastery", "Grimm: Maestria");
-            Add(Tokens.GetAchievementDescriptionToken("ZALRIVO_GRIMM_masteryAchievement"), "As Grimm, beat the game or obliterate on Monsoon.", "Como Grimm, vença o jogo ou se oblitere no Monção.");
+            Add(Tokens.GetAchievementNameToken(Achievements.GrimmMasteryAchievement.identifier), "Grimm: Mastery", "Grimm: Maestria");
+            Add(Tokens.GetAchievementDescriptionToken(Achievements.GrimmMasteryAchievement.identifier), "As Grimm, beat the game or obliterate on Monsoon.", "Como Grimm, vença o jogo ou se oblitere no Monção.");
         }
     }
 }

@@ -14,8 +14,8 @@ namespace GrimmMod.Survivors.Grimm
         public static void Init()
         {
             masterySkinUnlockableDef = Content.CreateAndAddUnlockbleDef(
-                "ZALRIVO_GRIMM_masteryUnlockable",
-                Modules.Tokens.GetAchievementNameToken("ZALRIVO_GRIMM_masteryAchievement"),
+                Achievements.GrimmMasteryAchievement.unlockableIdentifier,
+                Modules.Tokens.GetAchievementNameToken(Achievements.GrimmMasteryAchievement.identifier),
                 CharacterBase<GrimmSurvivor>.instance.assetBundle.LoadAsset<Sprite>("texMasteryAchievement"));
         }
     }

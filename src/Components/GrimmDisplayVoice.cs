@@ -8,7 +8,7 @@ namespace GrimmMod.Survivors.Grimm.Components
     {
         void OnEnable()
         {
-            GrimmSounds.Play("Play_Grimm_Talk", this.gameObject);
+            GrimmSounds.Play(GrimmSounds.Talk, this.gameObject);
         }
     }
 }

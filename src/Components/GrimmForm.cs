@@ -249,7 +249,7 @@ namespace GrimmMod.Survivors.Grimm.Components
             {
                 if (nightmareForm && !wasNightmare && GrimmConfig.nightmareMusic.Value && GrimmSounds.BankLoaded)
                 {
-                    this.musicId = GrimmSounds.Play("Play_Grimm_MusicNightmare", this.gameObject);
+                    this.musicId = GrimmSounds.Play(GrimmSounds.MusicNightmare, this.gameObject);
                 }
                 else if (!nightmareForm)
                 {

@@ -117,8 +117,8 @@ namespace GrimmMod.Survivors.Grimm.Components
             }
             if (icon.tooltipProvider)
             {
-                icon.tooltipProvider.titleToken = "ZALRIVO_GRIMM_PASSIVE_NAME";
-                icon.tooltipProvider.bodyToken = "ZALRIVO_GRIMM_PASSIVE_DESCRIPTION";
+                icon.tooltipProvider.titleToken = GrimmSurvivor.GRIMM_PREFIX + "PASSIVE_NAME";
+                icon.tooltipProvider.bodyToken = GrimmSurvivor.GRIMM_PREFIX + "PASSIVE_DESCRIPTION";
             }
             UnityEngine.Object.DestroyImmediate(icon);
 

@@ -22,7 +22,7 @@ namespace GrimmMod.Survivors.Grimm.Components
                 this.lastHealth = this.health.combinedHealth;
             }
 
-            GrimmSounds.Play("Play_Grimm_Appear", this.gameObject);
+            GrimmSounds.Play(GrimmSounds.Appear, this.gameObject);
         }
 
         void FixedUpdate()
@@ -35,7 +35,7 @@ namespace GrimmMod.Survivors.Grimm.Components
             if (!this.health.alive)
             {
                 this.dead = true;
-                GrimmSounds.Play("Play_Grimm_Death", this.gameObject);
+                GrimmSounds.Play(GrimmSounds.Death, this.gameObject);
                 return;
             }
 
@@ -43,7 +43,7 @@ namespace GrimmMod.Survivors.Grimm.Components
             if (this.lastHealth - current > this.health.fullCombinedHealth * hurtFraction && Time.time - this.lastHurt > hurtCooldown)
             {
                 this.lastHurt = Time.time;
-                GrimmSounds.Play("Play_Grimm_Hurt", this.gameObject);
+                GrimmSounds.Play(GrimmSounds.Hurt, this.gameObject);
             }
             this.lastHealth = current;
         }

@@ -23,8 +23,8 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
             base.OnEnter();
 
             PlayAnimation("FullBody, Override", "BalloonStart", "Cast.playbackRate", inflateDuration);
-            GrimmSounds.Play("Play_Grimm_Scream", gameObject);
-            GrimmSounds.Play("Play_Grimm_Inflate", gameObject);
+            GrimmSounds.Play(GrimmSounds.Scream, gameObject);
+            GrimmSounds.Play(GrimmSounds.Inflate, gameObject);
             nextVolley = inflateDuration;
 
             if (NetworkServer.active) characterBody.AddBuff(RoR2Content.Buffs.ArmorBoost);
@@ -43,7 +43,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
             }
 
             if (fixedAge >= inflateDuration && loopId == 0u && !deflating)
-                loopId = GrimmSounds.Play("Play_Grimm_BalloonLoop", gameObject);
+                loopId = GrimmSounds.Play(GrimmSounds.BalloonLoop, gameObject);
 
             if (!deflating && fixedAge >= nextVolley && fixedAge < GrimmStaticValues.balloonDuration)
             {
@@ -55,7 +55,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
             {
                 deflating = true;
                 GrimmSounds.Stop(ref loopId);
-                GrimmSounds.Play("Play_Grimm_Deflate", gameObject);
+                GrimmSounds.Play(GrimmSounds.Deflate, gameObject);
                 PlayCrossfade("FullBody, Override", "BalloonEnd", "Cast.playbackRate", 0.35f, 0.1f);
             }
 

@@ -51,7 +51,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
         // The projectile leaves the throwing hand, aimed at whatever the aim ray hits.
         private void Fire()
         {
-            GrimmSounds.PlayAttackSpeed("Play_Grimm_Firebat", gameObject, attackSpeedStat);
+            GrimmSounds.PlayAttackSpeed(GrimmSounds.Firebat, gameObject, attackSpeedStat);
 
             if (!isAuthority || !Projectile) return;
 

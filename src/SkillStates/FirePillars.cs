@@ -24,8 +24,8 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
 
             this.PlayAnimation("Gesture, Override", "PillarCast", "Cast.playbackRate", this.duration);
 
-            GrimmSounds.Play("Play_Grimm_VoiceCast", this.gameObject);
-            GrimmSounds.Play("Play_Grimm_PillarAntic", this.gameObject);
+            GrimmSounds.Play(GrimmSounds.VoiceCast, this.gameObject);
+            GrimmSounds.Play(GrimmSounds.PillarAntic, this.gameObject);
 
             if (this.isAuthority)
             {
@@ -93,7 +93,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
 
         void Fire(int index)
         {
-            GrimmSounds.Play("Play_Grimm_FlameBurst", this.gameObject);
+            GrimmSounds.Play(GrimmSounds.FlameBurst, this.gameObject);
 
             if (!this.isAuthority || this.targets == null || index >= this.targets.Count || !GrimmAssets.pillarProjectile)
             {

@@ -23,8 +23,8 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
 
             this.PlayAnimation("Gesture, Override", "FirebatCast", "Cast.playbackRate", this.duration);
 
-            GrimmSounds.Play("Play_Grimm_VoiceCast", this.gameObject);
-            GrimmSounds.Play("Play_Grimm_CapeOpen", this.gameObject);
+            GrimmSounds.Play(GrimmSounds.VoiceCast, this.gameObject);
+            GrimmSounds.Play(GrimmSounds.CapeOpen, this.gameObject);
         }
 
         public override void FixedUpdate()
@@ -44,7 +44,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
 
         void Fire(int index)
         {
-            GrimmSounds.Play("Play_Grimm_Firebat", this.gameObject);
+            GrimmSounds.Play(GrimmSounds.Firebat, this.gameObject);
 
             if (!this.isAuthority || !GrimmAssets.firebatProjectile)
             {

@@ -26,7 +26,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
 
             this.PlayAnimation("FullBody, Override", "TeleOut", "Dash.playbackRate", GrimmStaticValues.teleportOutDuration);
 
-            GrimmSounds.Play("Play_Grimm_TeleOut", this.gameObject);
+            GrimmSounds.Play(GrimmSounds.TeleOut, this.gameObject);
             this.Burst(this.transform.position);
 
             if (NetworkServer.active)
@@ -99,7 +99,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
                 }
 
                 this.PlayAnimation("FullBody, Override", "TeleIn", "Dash.playbackRate", GrimmStaticValues.teleportInDuration);
-                GrimmSounds.Play("Play_Grimm_TeleIn", this.gameObject);
+                GrimmSounds.Play(GrimmSounds.TeleIn, this.gameObject);
                 this.Burst(this.isAuthority ? this.destination : this.transform.position);
             }
 

@@ -24,8 +24,8 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
 
             StartAimMode(duration + 0.3f);
             PlayAnimation("FullBody, Override", "SpikeCast", "Cast.playbackRate", duration);
-            GrimmSounds.Play("Play_Grimm_VoiceCast", gameObject);
-            GrimmSounds.Play("Play_Grimm_SpikesGround", gameObject);
+            GrimmSounds.Play(GrimmSounds.VoiceCast, gameObject);
+            GrimmSounds.Play(GrimmSounds.SpikesGround, gameObject);
         }
 
         public override void FixedUpdate()
@@ -43,7 +43,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
             if (!withdrawn && fixedAge >= duration * 0.85f)
             {
                 withdrawn = true;
-                GrimmSounds.Play("Play_Grimm_SpikesBack", gameObject);
+                GrimmSounds.Play(GrimmSounds.SpikesBack, gameObject);
             }
 
             if (isAuthority && fixedAge >= duration)
@@ -54,7 +54,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
 
         private void Erupt()
         {
-            GrimmSounds.Play("Play_Grimm_SpikesUp", gameObject);
+            GrimmSounds.Play(GrimmSounds.SpikesUp, gameObject);
             Vector3 point = characterBody.footPosition;
 
             if (GrimmAssets.spikeNearEffect)

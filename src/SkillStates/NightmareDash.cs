@@ -27,8 +27,8 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
 
             PlayAnimation("FullBody, Override", "DashStart", "Dash.playbackRate", 0.112f);
 
-            GrimmSounds.Play("Play_Grimm_VoiceAttack", gameObject);
-            GrimmSounds.Play(airborne ? "Play_Grimm_AirDash" : "Play_Grimm_GroundDash", gameObject);
+            GrimmSounds.Play(GrimmSounds.VoiceAttack, gameObject);
+            GrimmSounds.Play(airborne ? GrimmSounds.AirDash : GrimmSounds.GroundDash, gameObject);
 
             if (GrimmAssets.dashEffect)
             {
@@ -109,7 +109,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
                 characterMotor.velocity = dashDirection * moveSpeedStat * 1.2f;
             }
 
-            GrimmSounds.Play("Play_Grimm_DashAntic", gameObject);
+            GrimmSounds.Play(GrimmSounds.DashAntic, gameObject);
             PlayCrossfade("FullBody, Override", "BufferEmpty", 0.15f);
             base.OnExit();
         }

@@ -20,7 +20,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
 
             this.PlayAnimation("FullBody, Override", "Transform", "Cast.playbackRate", this.duration);
 
-            GrimmSounds.Play(this.toNightmare ? "Play_Grimm_ExplodeBats" : "Play_Grimm_BatsReform", this.gameObject);
+            GrimmSounds.Play(this.toNightmare ? GrimmSounds.ExplodeBats : GrimmSounds.BatsReform, this.gameObject);
 
             if (this.characterMotor)
             {
@@ -56,7 +56,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
 
         void Swap()
         {
-            GrimmSounds.Play("Play_Grimm_Scream", this.gameObject);
+            GrimmSounds.Play(GrimmSounds.Scream, this.gameObject);
 
             if (GrimmAssets.transformEffect)
             {
