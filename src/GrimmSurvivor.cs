@@ -59,26 +59,26 @@ namespace GrimmMod.Survivors.Grimm
 
         public override CustomRendererInfo[] customRendererInfos => new CustomRendererInfo[]
         {
-            R("TroupeCloakRed", "matGrimmTroupeCloakRed"),
-            R("TroupeCloakDark", "matGrimmTroupeCloakDark"),
-            R("TroupeVest", "matGrimmTroupeVest"),
-            R("TroupeHead", "matGrimmTroupeHead"),
-            R("TroupeMask", "matGrimmMask"),
-            R("TroupeEyes", "matGrimmEyes"),
-            R("TroupeGlow", "matGrimmGlow"),
-            R("NightmareCloakRed", "matGrimmNightmareCloakRed"),
-            R("NightmareCloakDark", "matGrimmNightmareCloakDark"),
-            R("NightmareVest", "matGrimmNightmareVest"),
-            R("NightmareHead", "matGrimmNightmareHead"),
-            R("NightmareMask", "matGrimmMask"),
-            R("NightmareEyes", "matGrimmEyes"),
-            R("NightmareGlow", "matGrimmGlow"),
-            R("GrimmLegs", "matGrimmBlack"),
-            R("GrimmArmL", "matGrimmBlack"),
-            R("GrimmArmR", "matGrimmBlack")
+            RendererInfo("TroupeCloakRed", "matGrimmTroupeCloakRed"),
+            RendererInfo("TroupeCloakDark", "matGrimmTroupeCloakDark"),
+            RendererInfo("TroupeVest", "matGrimmTroupeVest"),
+            RendererInfo("TroupeHead", "matGrimmTroupeHead"),
+            RendererInfo("TroupeMask", "matGrimmMask"),
+            RendererInfo("TroupeEyes", "matGrimmEyes"),
+            RendererInfo("TroupeGlow", "matGrimmGlow"),
+            RendererInfo("NightmareCloakRed", "matGrimmNightmareCloakRed"),
+            RendererInfo("NightmareCloakDark", "matGrimmNightmareCloakDark"),
+            RendererInfo("NightmareVest", "matGrimmNightmareVest"),
+            RendererInfo("NightmareHead", "matGrimmNightmareHead"),
+            RendererInfo("NightmareMask", "matGrimmMask"),
+            RendererInfo("NightmareEyes", "matGrimmEyes"),
+            RendererInfo("NightmareGlow", "matGrimmGlow"),
+            RendererInfo("GrimmLegs", "matGrimmBlack"),
+            RendererInfo("GrimmArmL", "matGrimmBlack"),
+            RendererInfo("GrimmArmR", "matGrimmBlack")
         };
 
-        private CustomRendererInfo R(string child, string material) =>
+        private CustomRendererInfo RendererInfo(string child, string material) =>
             new CustomRendererInfo { childName = child, material = Materials.LoadMaterial(assetBundle, material) };
 
         public override UnlockableDef characterUnlockableDef => GrimmUnlockables.characterUnlockableDef;

@@ -13,7 +13,7 @@ namespace GrimmMod.Survivors.Grimm
 
         public static void Init()
         {
-            masterySkinUnlockableDef = Content.CreateAndAddUnlockbleDef(
+            masterySkinUnlockableDef = Content.CreateAndAddUnlockableDef(
                 Achievements.GrimmMasteryAchievement.unlockableIdentifier,
                 Modules.Tokens.GetAchievementNameToken(Achievements.GrimmMasteryAchievement.identifier),
                 CharacterBase<GrimmSurvivor>.instance.assetBundle.LoadAsset<Sprite>("texMasteryAchievement"));

@@ -98,29 +98,29 @@ namespace GrimmMod.Survivors.Grimm.Components
 
             // Its button meaning comes off it: cooldowns come from the component, and
             // the animator, the bind text and the stock readout would fight it.
-            SkillIcon icon = this.icon.GetComponent<SkillIcon>();
-            this.image = icon.iconImage;
-            this.cooldownText = icon.cooldownText;
-            this.readyPanel = icon.isReadyPanelObject;
+            SkillIcon skillIcon = this.icon.GetComponent<SkillIcon>();
+            this.image = skillIcon.iconImage;
+            this.cooldownText = skillIcon.cooldownText;
+            this.readyPanel = skillIcon.isReadyPanelObject;
 
-            if (icon.stockText)
+            if (skillIcon.stockText)
             {
-                icon.stockText.gameObject.SetActive(false);
+                skillIcon.stockText.gameObject.SetActive(false);
             }
-            if (icon.cooldownRemapPanel)
+            if (skillIcon.cooldownRemapPanel)
             {
-                icon.cooldownRemapPanel.gameObject.SetActive(false);
+                skillIcon.cooldownRemapPanel.gameObject.SetActive(false);
             }
-            if (icon.flashPanelObject)
+            if (skillIcon.flashPanelObject)
             {
-                icon.flashPanelObject.SetActive(false);
+                skillIcon.flashPanelObject.SetActive(false);
             }
-            if (icon.tooltipProvider)
+            if (skillIcon.tooltipProvider)
             {
-                icon.tooltipProvider.titleToken = GrimmSurvivor.GRIMM_PREFIX + "PASSIVE_NAME";
-                icon.tooltipProvider.bodyToken = GrimmSurvivor.GRIMM_PREFIX + "PASSIVE_DESCRIPTION";
+                skillIcon.tooltipProvider.titleToken = GrimmSurvivor.GRIMM_PREFIX + "PASSIVE_NAME";
+                skillIcon.tooltipProvider.bodyToken = GrimmSurvivor.GRIMM_PREFIX + "PASSIVE_DESCRIPTION";
             }
-            UnityEngine.Object.DestroyImmediate(icon);
+            UnityEngine.Object.DestroyImmediate(skillIcon);
 
             Animator animator = this.icon.GetComponent<Animator>();
             if (animator)
