@@ -285,8 +285,6 @@ namespace RoR2
         public override string ToString() => damageType.ToString();
     }
 
-    public enum DamageColorIndex { Default }
-
     public enum AttackerFiltering { Default, AlwaysHit, NeverHitSelf, AlwaysHitSelf }
 
     public class BlastAttack
@@ -562,8 +560,7 @@ namespace RoR2.Projectile
     {
         public static readonly ProjectileManager instance = new ProjectileManager();
 
-        public void FireProjectile(GameObject prefab, Vector3 position, Quaternion rotation, GameObject owner, float damage, float force, bool crit,
-            DamageColorIndex damageColorIndex = DamageColorIndex.Default, GameObject target = null, float speedOverride = -1f) =>
+        public void FireProjectile(GameObject prefab, Vector3 position, Quaternion rotation, GameObject owner, float damage, float force, bool crit) =>
             FireProjectile(new FireProjectileInfo { projectilePrefab = prefab, position = position, rotation = rotation, owner = owner, damage = damage, force = force, crit = crit });
 
         public void FireProjectile(FireProjectileInfo info)

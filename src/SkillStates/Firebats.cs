@@ -56,7 +56,7 @@ namespace GrimmMod.Survivors.Grimm.SkillStates
             Vector3 origin = aimRay.origin + (Vector3.up * (side * GrimmConfig.ModelScale));
             Vector3 bat = Quaternion.AngleAxis((index - 4f) * GrimmStaticValues.firebatFanDegrees, Vector3.up) * aimRay.direction;
 
-            ProjectileManager.instance.FireProjectile(GrimmAssets.firebatProjectile, origin, Util.QuaternionSafeLookRotation(bat), this.gameObject, GrimmStaticValues.firebatDamageCoefficient * this.damageStat, 200f, this.RollCrit(), default, null, -1f);
+            ProjectileManager.instance.FireProjectile(GrimmAssets.firebatProjectile, origin, Util.QuaternionSafeLookRotation(bat), this.gameObject, GrimmStaticValues.firebatDamageCoefficient * this.damageStat, 200f, this.RollCrit());
         }
 
         public override InterruptPriority GetMinimumInterruptPriority()
